@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour; both Unity callbacks are empty.
+/// </summary>
+public class GameStatsManager : MonoBehaviour
+{
+
+    private void Start()
+    {
+
+    }
+
+    private void Update()
+    {
+    }
+}
