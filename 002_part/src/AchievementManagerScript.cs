@@ -320,3 +320,26 @@ public class AchievementManagerScript : ScriptableObject
     }
 
 }
+
+[System.Serializable]
+public class AchievementData
+{
+    public string AchievementName;
+    /// <summary>
+    /// Incremental entries are stats that AddToIncrementAchievement adds to.
+    /// </summary>
+    public bool IsIncremental;
+    public bool EnableOnAndroid;
+    public string[] AndroidAchievementID;
+    public bool EnableOnIOS;
+    public IOSAchievementData[] IOSAchievementID;
+    public bool EnableOnSwitch;
+    public string[] SwitchAchievementID;
+    public bool EnableOnSteam;
+    public string[] SteamAchievementID;
+}
+
+[System.Serializable]
+public class IOSAchievementData
+{
+}

@@ -135,10 +135,10 @@ public class GameManagerScript
                     LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Indonesian;
                     return;
                 case SystemLanguage.Ukrainian:
-                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Ukrainian;
+                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Ukraine;
                     return;
                 case SystemLanguage.Hungarian:
-                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Hungarian;
+                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Hungary;
                     return;
 
                 case SystemLanguage.Italian:
@@ -148,16 +148,16 @@ public class GameManagerScript
                     LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Korean;
                     return;
                 case SystemLanguage.Portuguese:
-                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Portuguese;
+                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.PortugueseEU;
                     return;
                 case SystemLanguage.Spanish:
                     LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.Spanish;
                     return;
                 case SystemLanguage.ChineseSimplified:
-                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.ChineseSimp;
+                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.ChineseSimplified;
                     return;
                 case SystemLanguage.ChineseTraditional:
-                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.ChineseTrad;
+                    LocalizerResource.Instance.CurrentLanguage = LocalizerLanguage.Enum.ChineseTraditional;
                     return;
 
                 default:

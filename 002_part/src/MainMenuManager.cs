@@ -230,3 +230,10 @@ public class MainMenuManager : MonoBehaviour
     }
     #endregion
 }
+
+[System.Serializable]
+public struct PanelObject
+{
+    public UIPanelsEnum panelType;
+    public GameObject[] panelGameObject;
+}

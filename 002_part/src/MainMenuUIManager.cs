@@ -85,7 +85,7 @@ public class MainMenuUIManager : MonoBehaviour
         {
             // Players whose last level was the original game land on the Main panel; every other
             // level sends them to the remake panel.
-            if (GameManagerScript.Instance.lastPlayedLevel == LevelToLoad.Moorhuhn)
+            if (GameManagerScript.Instance.lastPlayedLevel == LevelsEnum.Moorhuhn)
             {
                 ShowPanel(UIPanelsEnum.Main);
             }
@@ -386,4 +386,20 @@ public class MainMenuUIManager : MonoBehaviour
         }
     }
     #endregion
+}
+
+[System.Serializable]
+public struct UIPanelObject
+{
+    public UIPanelsEnum panelType;
+    public GameObject panelGameObject;
+}
+
+public enum UIPanelsEnum
+{
+    SplashScreen,
+    Main,
+    LanguageSelection,
+    Leaderboard,
+    MoorhuhnRemake
 }

@@ -143,3 +143,19 @@ public class ObjectPoolScript : MonoBehaviour
         onPoolFull?.Invoke(type, false);
     }
 }
+
+[Serializable]
+public class PoolConfig
+{
+    public ObjectPoolScript.PrefabType type;
+    public GameObject prefab;
+    /// <summary>
+    /// Pooled objects are created under this transform, or at the scene root when it is empty.
+    /// </summary>
+    public Transform parent;
+    public int initialPoolSize = 5;
+    public int maxPoolSize = 10;
+    public int poolIncreaseAmount = 1;
+    public bool allowRestartFromBeginning;
+    [HideInInspector] public int lastPrefabIndex;
+}

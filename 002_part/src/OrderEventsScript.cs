@@ -86,3 +86,16 @@ public class OrderEventsScript : MonoBehaviour
         CurrentEventNum = 0;
     }
 }
+
+[System.Serializable]
+public class EventTimeSetting
+{
+    public float MinTime;
+    public float MaxTime;
+    /// <summary>
+    /// Chance in percent that the event runs when its time is up.
+    /// </summary>
+    public float possibility = 100;
+    public UnityEvent EventToRun;
+    [HideInInspector] public float CurrentTime;
+}

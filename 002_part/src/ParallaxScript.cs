@@ -81,3 +81,13 @@ public class ParallaxScript : MonoBehaviour {
         }
     }
 }
+
+[System.Serializable]
+public class ParallaxLayer
+{
+    public Transform parallaxTransform;
+    public bool useSpriteSize;
+    public float layerSize;
+    [HideInInspector] public float parallaxFactor;
+    [HideInInspector] public float startXPos;
+}

@@ -38,3 +38,11 @@ public class PlatformOnEnableEventScript : MonoBehaviour
         }
     }
 }
+
+[System.Serializable]
+public class ObjectEventPlatform
+{
+    public bool Standalone;
+    public UnityEngine.Events.UnityEvent OnEnableEvent;
+    public UnityEngine.Events.UnityEvent OnDisableEvent;
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Steamworks;
+
+/// <summary>
+/// Plays the game through the host: the script's lines are the host's commands, and the code
+/// between them runs after the command before it, with that command's output in Out.
+/// </summary>
+public sealed class Play : TextReader
+{
+    readonly StringWriter output = new StringWriter();
+    IEnumerator<string> script;
+    int mark;
+
+    /// <summary>What the last command printed.</summary>
+    public string Out { get; private set; } = "";
+
+    /// <summary>Everything printed so far.</summary>
+    public string All { get { return output.ToString(); } }
+
+    /// <summary>Starts the game behind the Steam check, as a test may, unless owned is false.</summary>
+    public static Play Run(Func<Play, IEnumerable<string>> steps, bool owned = true)
+    {
+        Play play = new Play();
+        SteamStandIn.AppOwned = owned;
+        Console.SetOut(play.output);
+        play.script = steps(play).GetEnumerator();
+        Program.Run(play);
+        return play;
+    }
+
+    public override string ReadLine()
+    {
+        string all = output.ToString();
+        Out = all.Substring(mark);
+        mark = all.Length;
+        return script.MoveNext() ? script.Current : null;
+    }
+
+    /// <summary>The text of an object in the last show, or null when it is not shown.</summary>
+    public string Text(string name)
+    {
+        string line = Lines().FirstOrDefault(l => l.StartsWith(name + ": "));
+        return line?.Substring(name.Length + 2);
+    }
+
+    public bool Shows(string name)
+    {
+        return Lines().Any(l => l.StartsWith(name + ": ") || l.StartsWith(name + " @ "));
+    }
+
+    /// <summary>Where a target is on screen in the last show, as the host's mouse command takes it.</summary>
+    public string At(string name)
+    {
+        string line = Lines().First(l => l.StartsWith(name + " @ "));
+        return line.Substring(name.Length + 3).Replace(',', ' ');
+    }
+
+    public string[] Lines()
+    {
+        return Out.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray();
+    }
+}
