@@ -62,6 +62,8 @@ public class GameManagerScript
             else
                 currentPlatform = PlatformType.Standalone;
 
+            UnlockedMoorhuhnRemake = SaveDataManager.GetObscuredBool("UnlockedMoorhuhnRemake");
+
             Application.targetFrameRate = 60;
             ReInput.touch.simulateMouseWithTouches = false;
             Input.simulateMouseWithTouches = false;
@@ -92,6 +94,9 @@ public class GameManagerScript
 
     public void UnlockMoorhuhnRemake()
     {
+        UnlockedMoorhuhnRemake = true;
+        SaveDataManager.SetObscuredBool("UnlockedMoorhuhnRemake", true);
+        SaveDataManager.SaveAllData();
     }
 
     private void SelectDefaultLanguage()
