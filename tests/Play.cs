@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Steamworks;
+using UnityEngine;
 
 /// <summary>
 /// Plays the game through the host: the script's lines are the host's commands, and the code
@@ -57,6 +58,31 @@ public sealed class Play : TextReader
         string line = Lines().First(l => l.StartsWith(name + " @ "));
         return line.Substring(name.Length + 3).Replace(',', ' ');
     }
+
+    /// <summary>The first active object of that name, in hierarchy order.</summary>
+    public static GameObject Find(string name)
+    {
+        Stack<Transform> open = new Stack<Transform>(UnityStandIn.RootObjects.Reverse().Select(o => o.transform));
+        while (open.Count > 0)
+        {
+            Transform t = open.Pop();
+            if (!t.gameObject.activeInHierarchy) continue;
+            if (t.name == name) return t.gameObject;
+            for (int i = t.childCount - 1; i >= 0; i--) open.Push(t.GetChild(i));
+        }
+        return null;
+    }
+
+    public static T Get<T>(string name)
+    {
+        return Find(name).GetComponent<T>();
+    }
+
+    /// <summary>From a first start to the main panel: the splash ends, English is chosen.</summary>
+    public static readonly string[] ToMainPanel = { "frames 2", "send SplashPanel onFinishAnimation", "frames 2", "click SelectLanguageButton", "frames 2" };
+
+    /// <summary>From a later start, the language chosen before, to the main panel.</summary>
+    public static readonly string[] AgainToMainPanel = { "frames 2", "send SplashPanel onFinishAnimation", "frames 2" };
 
     public string[] Lines()
     {
