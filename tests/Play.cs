@@ -84,6 +84,44 @@ public sealed class Play : TextReader
     /// <summary>From a later start, the language chosen before, to the main panel.</summary>
     public static readonly string[] AgainToMainPanel = { "frames 2", "send SplashPanel onFinishAnimation", "frames 2" };
 
+    /// <summary>The first target in view in the last show whose name starts so.</summary>
+    public string Seen(string prefix)
+    {
+        string line = Lines().FirstOrDefault(l => l.StartsWith(prefix) && l.Contains(" @ "));
+        return line?.Substring(0, line.IndexOf(" @ "));
+    }
+
+    /// <summary>Shows, then runs half-seconds until a target so named is in view, for at most the
+    /// given seconds.</summary>
+    public IEnumerable<string> WaitFor(string prefix, int seconds)
+    {
+        for (int i = 0; i < seconds * 2; i++)
+        {
+            yield return "show";
+            if (Seen(prefix) != null) yield break;
+            yield return "frames 30";
+        }
+        yield return "show";
+    }
+
+    /// <summary>Moves the mouse onto a target seen in the last show and shoots it with a left click.</summary>
+    public IEnumerable<string> ShootAt(string prefix)
+    {
+        string name = Seen(prefix);
+        Xunit.Assert.True(name != null, prefix + " is not in view");
+        yield return "mouse " + At(name);
+        foreach (string s in Click(0)) yield return s;
+    }
+
+    public static IEnumerable<string> Click(int button)
+    {
+        yield return "frames 1";
+        yield return "mousedown " + button;
+        yield return "frames 1";
+        yield return "mouseup " + button;
+        yield return "frames 1";
+    }
+
     public string[] Lines()
     {
         return Out.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToArray();
