@@ -404,13 +404,12 @@ public class LeaderboardUIManagerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// The start is 0-based and the end is page × 20. Page 1 requests 0..20 and page 2 requests
-    /// 20..40.
+    /// The range is 1-based ranks: page 1 requests 1..20 and page 2 requests 21..40.
     /// </summary>
     private async Task<List<LeaderboardEntry>> GetTopPlayersAsync(int page, int entriesPerPage) 
     {
         return await OnlinePlatformManager.Instance.DownloadLeaderboardAsync(LeaderboardType.TopPlayers,
-            page * entriesPerPage - entriesPerPage,
+            page * entriesPerPage - entriesPerPage + 1,
             (page * entriesPerPage),
             leaderboardName);
     }

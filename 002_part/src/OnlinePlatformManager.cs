@@ -464,10 +464,10 @@ public class OnlinePlatformManager : ScriptableObject {
                         break;
                 }
 
-                // Ranks are 1-based here; Steam's global range takes start and end as given, so
-                // rangeStart 1 to 50 is sent as 0 to 50. For AroundUser the values are offsets
-                // from the player, and for Friends they are ignored.
-                leaderboardEntriesCall = SteamUserStats.DownloadLeaderboardEntries(pCallback.m_hSteamLeaderboard, LeaderboardRequestType, rangeStart - 1, rangeEnd);
+                // Ranks are 1-based, as Steam's global range takes them, so rangeStart 1 to 50 is
+                // sent as it is. For AroundUser the values are offsets from the player, and for
+                // Friends they are ignored.
+                leaderboardEntriesCall = SteamUserStats.DownloadLeaderboardEntries(pCallback.m_hSteamLeaderboard, LeaderboardRequestType, rangeStart, rangeEnd);
                 entriesDownloadedCallback.Set(leaderboardEntriesCall);
 
 
