@@ -26,6 +26,7 @@ public sealed class Play : TextReader
     {
         Play play = new Play();
         SteamStandIn.AppOwned = owned;
+        UnityEngine.Random.InitState(7);
         Console.SetOut(play.output);
         play.script = steps(play).GetEnumerator();
         Program.Run(play);
