@@ -89,6 +89,20 @@ public class MenuJobTests
         yield return "show";
         Assert.Equal("The remake", g.Text("RemakeTitle"));
         Assert.False(g.Shows("PlayText"));
+        Assert.True(Play.Find("RemakeSplash").activeSelf);
+        yield return "send RemakePanel onFinishAnimation";
+        Assert.Null(Play.Find("RemakeSplash"));
+        yield return "click RemakeBackButton";
+        yield return "frames 1";
+        yield return "press UIHorizontal";
+        yield return "frames 1";
+        GameManagerScript.Instance.UnlockMoorhuhnRemake();
+        Play.Get<MainMenuButtonSelector>("MenuSelector").ShowButton(2);
+        yield return "press UIHorizontal";
+        yield return "frames 2";
+        yield return "press UISubmit";
+        yield return "frames 2";
+        Assert.Null(Play.Find("RemakeSplash"));
     }
 
     static void AfterRemake() { Play.Run(AfterRemakeSteps); }
@@ -225,6 +239,32 @@ public class MenuJobTests
     }
 
     static void Settings() { Play.Run(SettingsSteps); }
+
+    [Fact]
+    public void MusicFollowsThePanelsAndButtonSoundsAreThrottled() { Fresh(nameof(Audio)); }
+
+    static IEnumerable<string> AudioSteps(Play g)
+    {
+        foreach (string s in Play.ToMainPanel) yield return s;
+        AudioSource original = Play.Get<AudioSource>("OriginalMusic"), remake = Play.Get<AudioSource>("RemakeMusic");
+        AudioSource click = Play.Get<AudioSource>("ButtonSound");
+        Assert.True(original.isPlaying && !remake.isPlaying);
+        GameManagerScript.Instance.lastPlayedLevel = LevelsEnum.MoorhuhnRemake;
+        yield return "load MainMenuScene";
+        yield return "frames 3";
+        Assert.True(remake.isPlaying && !original.isPlaying);
+        yield return "click RemakeBackButton";
+        yield return "frames 6";
+        Assert.True(original.isPlaying && !remake.isPlaying);
+        float clicked = click.time;
+        yield return "click LeaderboardEntry";
+        Assert.Equal(clicked, click.time);
+        yield return "frames 12";
+        yield return "click LeaderboardEntry";
+        Assert.Equal(0, click.time);
+    }
+
+    static void Audio() { Play.Run(AudioSteps); }
 
     [Fact]
     public void TrainingCountsHitsAndMisses() { Fresh(nameof(Training)); }

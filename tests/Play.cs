@@ -92,6 +92,20 @@ public sealed class Play : TextReader
         return line?.Substring(0, line.IndexOf(" @ "));
     }
 
+    /// <summary>The object behind a target seen in the last show.</summary>
+    public GameObject SeenObject(string prefix)
+    {
+        string name = Seen(prefix);
+        return UnityEngine.Object.FindObjectsByType<Collider2D>(FindObjectsSortMode.None)
+            .Where(c => c.enabled && c.name == name)
+            .Select(c => c.gameObject)
+            .First(o =>
+            {
+                Vector3 p = Camera.main.WorldToScreenPoint(o.transform.position);
+                return At(name) == (int)Mathf.Round(p.x) + " " + (int)Mathf.Round(p.y);
+            });
+    }
+
     /// <summary>Shows, then runs half-seconds until a target so named is in view, for at most the
     /// given seconds.</summary>
     public IEnumerable<string> WaitFor(string prefix, int seconds)
@@ -105,13 +119,38 @@ public sealed class Play : TextReader
         yield return "show";
     }
 
-    /// <summary>Moves the mouse onto a target seen in the last show and shoots it with a left click.</summary>
+    /// <summary>Shows, moves the mouse onto a target in view and shoots it with a left click.</summary>
     public IEnumerable<string> ShootAt(string prefix)
     {
+        yield return "show";
         string name = Seen(prefix);
         Xunit.Assert.True(name != null, prefix + " is not in view");
         yield return "mouse " + At(name);
         foreach (string s in Click(0)) yield return s;
+    }
+
+    /// <summary>Aims at the object, once it is in view away from the edges, and shoots until hit
+    /// says it was hit, reloading when the magazine runs low; something in front of it may take a
+    /// shot.</summary>
+    public static IEnumerable<string> Hit(GameObject target, Func<bool> hit)
+    {
+        for (int i = 0; i < 60 && !hit(); i++)
+        {
+            if (Find("Bullet2") == null)
+            {
+                yield return "press Reload";
+                yield return "frames 2";
+            }
+            Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
+            if (p.x < 200 || p.x > 1720 || p.y < 0 || p.y > 1080)
+            {
+                yield return "frames 10";
+                continue;
+            }
+            yield return "mouse " + (int)p.x + " " + (int)p.y;
+            foreach (string s in Click(0)) yield return s;
+        }
+        Xunit.Assert.True(hit(), target.name + " was not hit");
     }
 
     public static IEnumerable<string> Click(int button)

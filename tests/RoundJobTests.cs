@@ -291,6 +291,8 @@ public class RoundJobTests
         yield return "show";
         Assert.StartsWith("Congratulations!", g.Text("RemakeUnlockedText"));
         Assert.False(g.Shows("PlayText"));
+        yield return "frames 30";
+        Assert.True(Play.Get<TextMeshProUGUI>("RemakeUnlockedText").fontSize < 60);
         yield return "click RemakeUnlockedOkButton";
         yield return "frames 2";
         yield return "show";
