@@ -68,11 +68,13 @@ public class MenuJobTests
         yield return "click RestoreFailedOkButton";
         yield return "click ExitEntry";
         yield return "click ExitEntry";
-        Assert.Contains("[quit]", g.Out);
-        Assert.Contains("\"SelectedLangIndex\":0", File.ReadAllText("PlayerPrefs.json"));
     }
 
-    static void MenuFlow() { Play.Run(MenuFlowSteps); }
+    static void MenuFlow()
+    {
+        Assert.EndsWith("[quit]", Play.Run(MenuFlowSteps).All.Trim());
+        Assert.Contains("\"SelectedLangIndex\":0", File.ReadAllText("PlayerPrefs.json"));
+    }
 
     [Fact]
     public void AfterARemakeRoundTheMenuOpensOnTheRemakePanel() { Fresh(nameof(AfterRemake)); }
@@ -196,11 +198,12 @@ public class MenuJobTests
         yield return "frames 2";
         yield return "drag MenuSelector 1200 500 900 500";
         yield return "click MenuSelector";
-        yield return "frames 1";
-        Assert.Contains("[quit]", g.Out);
     }
 
-    static void Carousel() { Play.Run(CarouselSteps); }
+    static void Carousel()
+    {
+        Assert.EndsWith("[quit]", Play.Run(CarouselSteps).All.Trim());
+    }
 
     [Fact]
     public void SettingsAreSavedKeptInStepAndReadByTheRound() { Fresh(nameof(Settings)); }
