@@ -108,8 +108,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -168,15 +166,6 @@ namespace UnityEngine
                 if (c is T t && !c.destroyed) return t;
             }
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            }
-            return null;
         }
 
         public T[] GetComponents<T>()
@@ -238,13 +227,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
     }
 
     public class Behaviour : Component

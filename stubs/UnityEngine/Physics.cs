@@ -39,7 +39,7 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal override bool Overlaps(Vector2 point, float r)
         {
@@ -125,7 +125,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop;
-        public bool playOnAwake;
         [NonSerialized] float startedAt = -1;
         [NonSerialized] float oneShotUntil = -1;
 

@@ -51,10 +51,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width;
-        public int height;
-
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     /// <summary>A blank sprite: a size in world units and one rectangular physics shape.</summary>
@@ -94,9 +91,7 @@ namespace UnityEngine
         public Material(Shader shader) { name = shader.name; }
 
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0; }
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { return colors.TryGetValue(name, out Color v) ? v : default(Color); }
     }
 
     public class Font : Object { }
@@ -202,8 +197,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { parameters[name] = true; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0; }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {

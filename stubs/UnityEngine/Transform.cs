@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
 
-        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
-
         public Quaternion rotation { get { return localRotationValue; } set { localRotationValue = value; } }
 
         public Vector3 lossyScale

@@ -260,8 +260,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { }
     }
 
-    public enum PointerInputButton { Left, Right, Middle }
-
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
