@@ -20,18 +20,6 @@ public class OnlineJobTests
 
     static string Rank(LeaderboardElementScript row) { return row.transform.GetChild(0).GetComponent<TMP_Text>().text; }
 
-    static IEnumerable<string> PlayARound(int points)
-    {
-        yield return "click PlayEntry";
-        yield return "click PlayEntry";
-        yield return "frames 2";
-        LevelManagerScript.Instance.AddPoints(points);
-        yield return "frames 5400";
-        yield return "frames 3";
-        yield return "click FinishMainMenuButton";
-        yield return "frames 3";
-    }
-
     [Fact]
     public void TheLeaderboardShowsItsPagesStatesAndTheLocalRow() { Fresh(nameof(Boards)); }
 
@@ -61,7 +49,7 @@ public class OnlineJobTests
         yield return "click LeaderboardBackButton";
         yield return "frames 2";
 
-        foreach (string s in PlayARound(505)) yield return s;
+        foreach (string s in Play.ARound(505)) yield return s;
         yield return "click LeaderboardEntry";
         yield return "click LeaderboardEntry";
         yield return "frames 8";
@@ -107,7 +95,7 @@ public class OnlineJobTests
     {
         foreach (string s in Play.ToMainPanel) yield return s;
         yield return "offline";
-        foreach (string s in PlayARound(120)) yield return s;
+        foreach (string s in Play.ARound(120)) yield return s;
         Assert.Contains("[warning] Score upload failed. Saving locally.", g.All);
         Assert.True(SaveDataManager.GetObscuredBool("ScoreNotUploaded"));
         Assert.Contains("\"ScoreToUpload\":120", SaveDataManager.GetObscuredString("MoorhuhnOriginal"));

@@ -129,6 +129,20 @@ public sealed class Play : TextReader
         foreach (string s in Click(0)) yield return s;
     }
 
+    /// <summary>From the main panel, a round of the original that ends with the points given, back to
+    /// the menu.</summary>
+    public static IEnumerable<string> ARound(int points)
+    {
+        yield return "click PlayEntry";
+        yield return "click PlayEntry";
+        yield return "frames 2";
+        LevelManagerScript.Instance.AddPoints(points);
+        yield return "frames 5400";
+        yield return "frames 3";
+        yield return "click FinishMainMenuButton";
+        yield return "frames 3";
+    }
+
     /// <summary>Aims at the object, once it is in view away from the edges, and shoots until hit
     /// says it was hit, reloading when the magazine runs low; something in front of it may take a
     /// shot.</summary>

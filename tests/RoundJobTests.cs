@@ -273,21 +273,11 @@ public class RoundJobTests
     static IEnumerable<string> UnlockSteps(Play g)
     {
         foreach (string s in Play.ToMainPanel) yield return s;
-        yield return "click PlayEntry";
-        yield return "frames 2";
-        LevelManagerScript.Instance.AddPoints(799);
-        yield return "frames 5400";
-        yield return "click FinishMainMenuButton";
-        yield return "frames 3";
+        foreach (string s in Play.ARound(799)) yield return s;
         yield return "show";
         Assert.False(g.Shows("RemakeUnlockedText"));
         Assert.Null(Play.Find("RemakeEntry"));
-        yield return "click PlayEntry";
-        yield return "frames 2";
-        LevelManagerScript.Instance.AddPoints(800);
-        yield return "frames 5400";
-        yield return "click FinishMainMenuButton";
-        yield return "frames 3";
+        foreach (string s in Play.ARound(800)) yield return s;
         yield return "show";
         Assert.StartsWith("Congratulations!", g.Text("RemakeUnlockedText"));
         Assert.False(g.Shows("PlayText"));
