@@ -241,6 +241,7 @@ public class LeaderboardUIManagerScript : MonoBehaviour
 
     public void DownloadCurrentLeaderboardData()
     {
+        currentPage = 1;
         UpdateLeaderboard();
     }
 
@@ -345,8 +346,8 @@ public class LeaderboardUIManagerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Only TopPlayers is paged. currentPage advances before the request and is not rolled back on
-    /// an empty or failed result.
+    /// Only TopPlayers is paged. currentPage advances before the request and goes back on an empty
+    /// or failed result, so the next scroll asks for the same page again.
     /// </summary>
     private async void LoadMoreEntries()
     {
@@ -397,6 +398,7 @@ public class LeaderboardUIManagerScript : MonoBehaviour
         if (leaderboardData == null || leaderboardData.Count == 0)
         {
             Debug.Log("No more leaderboard entries to load.");
+            currentPage--;
             return;
         }
 
