@@ -134,9 +134,10 @@ public class TargetJobTests
 
     static IEnumerable<string> SpawningSteps(Play g)
     {
+        Arrivals arrivals = new Arrivals();
         yield return "load GameplayScene";
         yield return "mouse 960 540";
-        yield return "frames 600";
+        foreach (string s in arrivals.Watch(600)) yield return s;
         yield return "press Pause";
         yield return "frames 1";
         Dictionary<ChickenDeactivatorScript, Vector3> seen = Object.FindObjectsByType<ChickenDeactivatorScript>(FindObjectsSortMode.None).ToDictionary(c => c, c => c.transform.position);
@@ -144,17 +145,31 @@ public class TargetJobTests
         yield return "frames 900";
         Assert.Equal(seen, Object.FindObjectsByType<ChickenDeactivatorScript>(FindObjectsSortMode.None).ToDictionary(c => c, c => c.transform.position));
         yield return "press UICancel";
-        yield return "frames 2400";
+        foreach (string s in arrivals.Watch(2400)) yield return s;
         Assert.Equal(3, Active("StandingChicken(Clone)"));
-        yield return "frames 600";
+        foreach (string s in arrivals.Watch(600)) yield return s;
         Assert.Equal(3, Active("StandingChicken(Clone)"));
         yield return "show";
         GameObject standing = g.SeenObject("StandingChicken(Clone)");
         foreach (string s in Play.Hit(standing, () => !standing.GetComponent<Collider2D>().enabled)) yield return s;
         yield return "frames 70";
         Assert.Equal(2, Active("StandingChicken(Clone)"));
-        yield return "frames 600";
+        foreach (string s in arrivals.Watch(600)) yield return s;
         Assert.Equal(3, Active("StandingChicken(Clone)"));
+        Assert.Equal(1, standing.GetComponent<SpriteRenderer>().color.a);
+        Assert.Empty(arrivals.Vanished);
+        Assert.True(arrivals.Seen.Count(a => a.StartsWith("Balloon")) > 2);
+
+        // New rounds with the camera held at either end: birds still come from beyond that edge.
+        foreach ((string mouse, string arrival) in new[] { ("1910 540", "ChickenLeft(Clone) from the right end"), ("5 540", "ChickenRight(Clone) from the left end") })
+        {
+            yield return "press Pause";
+            yield return "frames 1";
+            yield return "click RestartButton";
+            yield return "mouse " + mouse;
+            foreach (string s in arrivals.Watch(1500)) yield return s;
+            Assert.Contains(arrivals.Seen, a => a.EndsWith(arrival));
+        }
     }
 
     static void Spawning() { Play.Run(SpawningSteps); }
@@ -184,4 +199,42 @@ public class TargetJobTests
     }
 
     static void Helpers() { Play.Run(HelpersSteps); }
+
+    /// <summary>Flying birds and balloons that took off beyond an edge of the view and then came into
+    /// it, by the side they came from and whether the camera was at that end of the level; and those
+    /// switched off while in view.</summary>
+    sealed class Arrivals
+    {
+        Dictionary<GameObject, bool> before = new Dictionary<GameObject, bool>();
+        readonly Dictionary<GameObject, string> coming = new Dictionary<GameObject, string>();
+        public readonly List<string> Seen = new List<string>(), Vanished = new List<string>();
+
+        /// <summary>Runs the frames ten at a time, looking after each ten.</summary>
+        public IEnumerable<string> Watch(int frames)
+        {
+            for (int f = 0; f < frames; f += 10)
+            {
+                yield return "frames 10";
+                float rig = Object.FindFirstObjectByType<CameraManagerScript>().transform.position.x;
+                Dictionary<GameObject, bool> now = new Dictionary<GameObject, bool>();
+                foreach (GameObject o in Object.FindObjectsByType<MoorhuhnFlyingScript>(FindObjectsSortMode.None).Select(b => b.gameObject)
+                    .Concat(Object.FindObjectsByType<BalloonMovementScript>(FindObjectsSortMode.None).Select(b => b.gameObject)))
+                {
+                    Vector3 p = Camera.main.WorldToScreenPoint(o.transform.position);
+                    now[o] = p.x >= 0 && p.x <= 1920 && p.y >= 0 && p.y <= 1080;
+                    if (!before.ContainsKey(o) && (p.x < 0 || p.x > 1920))
+                    {
+                        coming[o] = p.x > 1920 ? (rig > 7 ? "right end" : "right") : (rig < -7 ? "left end" : "left");
+                    }
+                    else if (now[o] && coming.Remove(o, out string side))
+                    {
+                        Seen.Add(o.name + " from the " + side);
+                    }
+                }
+                Vanished.AddRange(before.Where(b => b.Value && b.Key != null && !now.ContainsKey(b.Key)).Select(b => b.Key.name + " at " + b.Key.transform.position));
+                foreach (GameObject gone in coming.Keys.Where(o => !now.ContainsKey(o)).ToList()) coming.Remove(gone);
+                before = now;
+            }
+        }
+    }
 }
