@@ -53,6 +53,8 @@ public static class Program
                 Debug.LogException(e);
             }
         }
+        // The end of the input is the player closing the game.
+        Application.Quit();
     }
 
     static void NextFrame()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MoorhuhnCore.GameLibrary;
 using Steamworks;
 using UnityEngine;
@@ -72,7 +73,8 @@ public class MenuJobTests
 
     static void MenuFlow()
     {
-        Assert.EndsWith("[quit]", Play.Run(MenuFlowSteps).All.Trim());
+        Play p = Play.Run(MenuFlowSteps);
+        Assert.True(p.All.Trim().EndsWith("[quit]") && !p.ReadToEnd);
         Assert.Contains("\"SelectedLangIndex\":0", File.ReadAllText("PlayerPrefs.json"));
     }
 
@@ -202,11 +204,18 @@ public class MenuJobTests
 
     static void Carousel()
     {
-        Assert.EndsWith("[quit]", Play.Run(CarouselSteps).All.Trim());
+        Play p = Play.Run(CarouselSteps);
+        Assert.True(p.All.Trim().EndsWith("[quit]") && !p.ReadToEnd);
     }
 
     [Fact]
-    public void SettingsAreSavedKeptInStepAndReadByTheRound() { Fresh(nameof(Settings)); }
+    public void SettingsAreSavedKeptInStepAndReadByTheRound()
+    {
+        string dir = global::Fresh.NewDirectory();
+        Fresh(nameof(Settings), dir);
+        Fresh(nameof(SettingsKept), dir);
+        Fresh(nameof(SettingsKeptAgain), dir);
+    }
 
     static IEnumerable<string> SettingsSteps(Play g)
     {
@@ -239,9 +248,31 @@ public class MenuJobTests
         yield return "frames 60";
         yield return "axis HorizontalMovement 0";
         Assert.Equal(x + 0.3f * 7, Play.Find("Crosshair").transform.position.x, 1);
+        yield return "quit";
     }
 
     static void Settings() { Play.Run(SettingsSteps); }
+
+    /// <summary>The next start has the values of the one that quit; the input then runs out, as
+    /// when the player closes the game.</summary>
+    static IEnumerable<string> SettingsKeptSteps(Play g)
+    {
+        foreach (string s in Play.AgainToMainPanel) yield return s;
+        yield return "click OptionsEntry";
+        yield return "click OptionsEntry";
+        Assert.Equal(0.1f, Play.Get<Slider>("SoundSlider").value);
+        Assert.Equal(7, Play.Get<Slider>("CrosshairSpeedSlider").value);
+        Assert.Equal(1, Play.Get<Slider>("SwipeSpeedSlider").value);
+        yield return "slider SoundSlider 0.5";
+    }
+
+    static void SettingsKept() { Play.Run(SettingsKeptSteps); }
+
+    static void SettingsKeptAgain()
+    {
+        Play.Run(g => Play.AgainToMainPanel.Concat(new[] { "click OptionsEntry", "click OptionsEntry" }));
+        Assert.Equal(0.5f, Play.Get<Slider>("SoundSlider").value);
+    }
 
     [Fact]
     public void MusicFollowsThePanelsAndButtonSoundsAreThrottled() { Fresh(nameof(Audio)); }

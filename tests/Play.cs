@@ -21,6 +21,10 @@ public sealed class Play : TextReader
     /// <summary>Everything printed so far.</summary>
     public string All { get { return output.ToString(); } }
 
+    /// <summary>Whether the host read the steps to their end, where it quits by itself, rather than
+    /// stopping at the game's own quit.</summary>
+    public bool ReadToEnd { get; private set; }
+
     /// <summary>Starts the game behind the Steam check, as a test may, unless owned is false.</summary>
     public static Play Run(Func<Play, IEnumerable<string>> steps, bool owned = true)
     {
@@ -38,7 +42,8 @@ public sealed class Play : TextReader
         string all = output.ToString();
         Out = all.Substring(mark);
         mark = all.Length;
-        return script.MoveNext() ? script.Current : null;
+        ReadToEnd = !script.MoveNext();
+        return ReadToEnd ? null : script.Current;
     }
 
     /// <summary>The text of an object in the last show, or null when it is not shown.</summary>

@@ -66,7 +66,8 @@ public class RoundJobTests
         Assert.NotEqual(Color.red, Play.Get<TMP_Text>("TimeText").color);
         for (int i = 0; i < 90 && Play.Get<TMP_Text>("TimeText").color != Color.red; i++) yield return "frames 1";
         Assert.True(Playing("Tick"));
-        yield return "frames 620";
+        for (int i = 0; i < 620 && GameManagerScript.Instance.GetCurrentState() != GameState.GameOver; i++) yield return "frames 1";
+        Assert.True(Playing("TimeOver") && !Playing("Tick"));
         yield return "show";
         Assert.Contains("state GameOver timeScale 0", g.Out);
         Assert.Equal("0:00", g.Text("TimeText"));
@@ -75,7 +76,10 @@ public class RoundJobTests
         Assert.True(Playing("OriginalTheme"));
         Assert.Equal(15, PlayerPrefs.GetInt("MoorhuhnOriginalBestScore"));
         yield return "click FinishRestartButton";
-        yield return "frames 5402";
+        yield return "frames 2";
+        yield return "show";
+        Assert.Equal("1:30", g.Text("TimeText"));
+        yield return "frames 5400";
         yield return "show";
         Assert.Equal("0", g.Text("FinalScoreText"));
         Assert.Equal("15", g.Text("BestScoreText"));
@@ -226,6 +230,10 @@ public class RoundJobTests
         yield return "frames 1";
         yield return "show";
         Assert.Equal("15", g.Text("ScoreText"));
+        float camera = Play.Find("CameraRig").transform.position.x;
+        foreach (string s in new[] { "mouse 500 500", "mousedown 0", "frames 1", "mouse 680 500", "frames 1", "mouse 690 560", "frames 1", "mouse 800 570", "frames 1", "mouseup 0", "frames 1", "show" }) yield return s;
+        Assert.Equal("15", g.Text("ScoreText"));
+        Assert.True(Play.Find("CameraRig").transform.position.x < camera);
     }
 
     static void Deck()

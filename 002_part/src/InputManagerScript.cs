@@ -279,9 +279,7 @@ public class InputManagerScript : MonoBehaviour
 
             if (Vector2.Distance(mouseStartTouchPos, currentMouseTouchPosition) > minSwipe && !mouseSwiped)
             {
-                // Unlike touch, direction comes from the last frame's delta, not from the start
-                // point.
-                mouseSwipeDirection = mouseDeltaPosition;
+                mouseSwipeDirection = currentMouseTouchPosition - mouseStartTouchPos;
                 mouseSwiped = true;
             }
 

@@ -132,16 +132,12 @@ public class LevelManagerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Adding 1 makes the display round up, so 89.3 s shows "1:30". At 0 or below it shows "0:00".
+    /// Rounds up to whole seconds, so 89.3 s and 90 s both show "1:30". At 0 it shows "0:00".
     /// Minutes use integer division: 90 gives 1 and 30.
     /// </summary>
     public string FormatTime(float time)
     {
-        if (time > 0)
-        {
-            time += 1;
-        }
-        int intTime = (int)time;
+        int intTime = Mathf.CeilToInt(time);
         float minutes = intTime / 60;
         float seconds = intTime - (60 * minutes);
 
@@ -152,9 +148,9 @@ public class LevelManagerScript : MonoBehaviour
     int LastTickTime;
     void CheckForTimeRunning()
     {
-        // Plays one tick per whole second under 10 s. The first tick, at 10, also turns the timer
-        // red.
-        if (levelTimer < 10)
+        // Plays one tick per whole second under 10 s, from 10 down to 1. The first tick, at 10,
+        // also turns the timer red.
+        if (levelTimer < 10 && levelTimer > 0)
         {
             if (LastTickTime != Mathf.CeilToInt(levelTimer))
             {

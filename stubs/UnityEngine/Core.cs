@@ -147,6 +147,7 @@ namespace UnityEngine
         {
             if (UnityStandIn.QuitRequested) return;
             UnityStandIn.QuitRequested = true;
+            PlayerPrefs.Save();
             Console.WriteLine("[quit]");
         }
     }
