@@ -25,7 +25,12 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void StartSetsPlatformFrameRatePhysicsLoginStatsAndSystemLanguage() { Fresh(nameof(Start), null, "de-DE"); }
+    public void StartSetsPlatformFrameRatePhysicsLoginStatsAndSystemLanguage()
+    {
+        string dir = global::Fresh.NewDirectory();
+        Fresh(nameof(Start), dir, "de-DE");
+        Fresh(nameof(SystemLanguageChanged), dir, "en-US");
+    }
 
     static void Start()
     {
@@ -36,6 +41,12 @@ public class MenuJobTests
         Assert.Equal(SimulationMode2D.Script, Physics2D.simulationMode);
         Assert.True(SteamUserStats.GetStat("GamesPlayed", out int _));
         Assert.Equal(LocalizerLanguage.Enum.German, LocalizerResource.Instance.CurrentLanguage);
+    }
+
+    static void SystemLanguageChanged()
+    {
+        Play.Run(g => new[] { "frames 2" });
+        Assert.Equal(LocalizerLanguage.Enum.English, LocalizerResource.Instance.CurrentLanguage);
     }
 
     [Fact]

@@ -442,7 +442,13 @@ public class Localizer : MonoBehaviour
                     lang.Image_ImageType = image_.type;
                 }
                 if (Image_FillCenter) {
+                    lang.Image_AlphaHitTestMinimumThreshold = image_.alphaHitTestMinimumThreshold;
+                    lang.Image_FillAmount = image_.fillAmount;
                     lang.Image_FillCenter = image_.fillCenter;
+                    lang.Image_FillClockwise = image_.fillClockwise;
+                    lang.Image_FillMethod = image_.fillMethod;
+                    lang.Image_FillOrigin = image_.fillOrigin;
+                    lang.Image_PreserveAspect = image_.preserveAspect;
                 }
             }
         }

@@ -76,7 +76,7 @@ public class LocalizerResource : ScriptableObject
             return currentLanguage_;
         }
         set {
-            if (currentLanguage_ != value) {
+            if (CurrentLanguage != value) {
                 // Every Localizer saves its state under the old language before the field changes,
                 // and only afterwards applies the new one.
                 foreach (Localizer localizer in Localizer.Objects) {
@@ -125,8 +125,8 @@ public class LocalizerResource : ScriptableObject
                 stringItemDic_[key] = item;
                 return item.Strings[(int)language];
             } else {
-                // The new item's list has room for every language but holds no entries.
-                List<string> strings = new List<string>(LocalizerResource.NumOfLanguages);
+                // The new item holds the key for every language, as returned here.
+                List<string> strings = Enumerable.Repeat(key, LocalizerResource.NumOfLanguages).ToList();
                 StringItems.Add(new LocalizerStringItem() {
                     Key = key,
                     Strings = strings
@@ -137,9 +137,7 @@ public class LocalizerResource : ScriptableObject
     }
 
     public static bool PutString(String key, String value) {
-        // Reads the backing field rather than CurrentLanguage, so the saved preference is not
-        // loaded here.
-        return Instance.PutStringImp(key, value, Instance.currentLanguage_);
+        return Instance.PutStringImp(key, value, Instance.CurrentLanguage);
     }
 
     /// <summary>
@@ -165,7 +163,8 @@ public class LocalizerResource : ScriptableObject
                 }
                 return changed;
             } else {
-                List<string> strings = new List<string>(LocalizerResource.NumOfLanguages);
+                List<string> strings = Enumerable.Repeat(key, LocalizerResource.NumOfLanguages).ToList();
+                strings[(int)language] = String.Copy(value);
                 StringItems.Add(new LocalizerStringItem() {
                     Key = key,
                     Strings = strings
