@@ -54,6 +54,7 @@ public class OnlineJobTests
         yield return "click LeaderboardEntry";
         yield return "frames 8";
         Assert.Equal(Enumerable.Range(1, 20).Select(r => r.ToString()), Rows().Select(Rank));
+        Assert.NotNull(Play.Find("ScrollDownButton"));
         yield return "offline";
         yield return "scroll LeaderboardScroll 0";
         yield return "frames 8";
@@ -114,17 +115,30 @@ public class OnlineJobTests
         Assert.Contains("[warning] Score upload failed. Saving locally.", g.All);
         Assert.True(SaveDataManager.GetObscuredBool("ScoreNotUploaded"));
         Assert.Contains("\"ScoreToUpload\":120", SaveDataManager.GetObscuredString("MoorhuhnOriginal"));
+        yield return "load RemakeGameplayScene";
+        yield return "frames 2";
+        LevelManagerScript.Instance.AddPoints(90);
+        yield return "frames 5400";
+        Assert.Contains("\"ScoreToUpload\":90", SaveDataManager.GetObscuredString("MoorhuhnRemake"));
     }
 
     static void UploadOffline() { Play.Run(UploadOfflineSteps); }
 
     static IEnumerable<string> RetryOnlineSteps(Play g)
     {
+        // The original's retry finds its board, then goes offline and fails again; the remake's
+        // retry goes through.
+        yield return "frames 1";
+        yield return "offline";
+        yield return "frames 1";
+        yield return "online";
         yield return "frames 4";
-        Assert.Contains("Saved score uploaded successfully.", g.All);
-        Assert.False(SaveDataManager.GetObscuredBool("ScoreNotUploaded"));
+        Assert.Contains("Retrying to upload saved score to Leaderboard: MoorhuhnRemake", g.All);
+        Assert.True(SaveDataManager.GetObscuredBool("ScoreNotUploaded"));
         var board = OnlinePlatformManager.Instance.DownloadLeaderboardAsync(LeaderboardType.TopPlayers, 1, 10, "MoorhuhnOriginal");
-        yield return "frames 4";
+        yield return "frames 6";
+        Assert.Contains("Retrying to upload saved score to Leaderboard: MoorhuhnOriginal", g.All);
+        Assert.False(SaveDataManager.GetObscuredBool("ScoreNotUploaded"));
         Assert.Equal("120", Assert.Single(board.Result).score);
     }
 

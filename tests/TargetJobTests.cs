@@ -53,6 +53,13 @@ public class TargetJobTests
         foreach (string s in g.ShootAt("FallingMill")) yield return s;
         yield return "frames 60";
         Assert.Equal(-1, mill.position.y, 1);
+        // Shot again and out of view before its timer ends: it comes back when the timer does.
+        yield return "mouse 5 540";
+        foreach (string s in g.WaitFor("WindowChicken", 20)) yield return s;
+        foreach (string s in g.ShootAt("WindowChicken")) yield return s;
+        yield return "mouse 1900 540";
+        yield return "frames 620";
+        Assert.True(Play.Get<ObjectEnablerScript>("WindowChicken").IsEnabled);
     }
 
     static void Scenery() { Play.Run(ScenerySteps); }
@@ -138,8 +145,12 @@ public class TargetJobTests
         yield return "load GameplayScene";
         yield return "mouse 960 540";
         foreach (string s in arrivals.Watch(600)) yield return s;
+        // The spawners are switched off and on again while the pause they missed holds.
+        GameObject spawners = Play.Find("Spawners");
+        spawners.SetActive(false);
         yield return "press Pause";
         yield return "frames 1";
+        spawners.SetActive(true);
         Dictionary<ChickenDeactivatorScript, Vector3> seen = Object.FindObjectsByType<ChickenDeactivatorScript>(FindObjectsSortMode.None).ToDictionary(c => c, c => c.transform.position);
         Assert.NotEmpty(seen);
         yield return "frames 900";
@@ -195,7 +206,7 @@ public class TargetJobTests
         yield return "drag MenuIcons 960 490 1130 490";
         Assert.Equal(new Vector2(220, -50), ((RectTransform)Play.Find("MenuIcons").transform).anchoredPosition);
         yield return "drag MenuIcons 960 490 1700 490";
-        Assert.Equal(new Vector2(-660, -50), ((RectTransform)Play.Find("MenuIcons").transform).anchoredPosition);
+        Assert.Equal(new Vector2(-440, -50), ((RectTransform)Play.Find("MenuIcons").transform).anchoredPosition);
     }
 
     static void Helpers() { Play.Run(HelpersSteps); }

@@ -81,7 +81,8 @@ public class CameraManagerScript : MonoBehaviour
     public IEnumerator Shake(float duration, float intensity)
     {
         ShakingCamera = true;
-        Vector3 originalPosition = CameraTransform.localPosition;
+        // A recoil still raised takes its own offset back, so the rest position leaves it out.
+        Vector3 originalPosition = CameraTransform.localPosition - (recoilEffectPlaying ? Vector3.up * 0.1f : Vector3.zero);
 
         float elapsed = 0.0f;
         while (elapsed < duration)

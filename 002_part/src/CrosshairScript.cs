@@ -326,8 +326,8 @@ public class CrosshairScript : MonoBehaviour
 
     public void ShakeCrosshair()
     {
-        // Integer Random.Range excludes the max, so each axis offset is only -1 or 0.
-        Vector2 ShakePos = transform.position + new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), 0);
+        // Each axis offset is a float from -1 to 1.
+        Vector2 ShakePos = transform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0);
         MoveToPosition(ShakePos);
     }
 

@@ -117,6 +117,8 @@ public class DownChickensSpawnerScript : MonoBehaviour
     {
         GameManagerScript.GameStateChanged -= GameManagerScript_GameStateChanged;
         ObjectPoolScript.onPoolFull -= ObjectPoolScript_onPoolFull;
+        // Deactivating the object stops its coroutines, so the next Playing starts the loop anew.
+        spawnCoroutine = null;
     }
 
     private void GameManagerScript_GameStateChanged(MoorhuhnCore.GameLibrary.GameState newState)
@@ -146,7 +148,8 @@ public class DownChickensSpawnerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Pool-full pauses the loop for this prefab type only; the not-full signal resumes it.
+    /// Pool-full pauses the loop for this prefab type only; the not-full signal resumes it while
+    /// spawning may run.
     /// </summary>
     private void ObjectPoolScript_onPoolFull(ObjectPoolScript.PrefabType prefabType, bool IsFull)
     {
@@ -164,7 +167,7 @@ public class DownChickensSpawnerScript : MonoBehaviour
         }
         else
         {
-            if (spawnCoroutine == null && gameObject.activeInHierarchy)
+            if (spawnCoroutine == null && gameObject.activeInHierarchy && (spawnInAnyState || GameManagerScript.Instance.GetCurrentState() == MoorhuhnCore.GameLibrary.GameState.Playing))
             {
                 spawnCoroutine = StartCoroutine(SpawnChickens());
             }

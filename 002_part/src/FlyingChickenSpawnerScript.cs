@@ -166,6 +166,8 @@ public class FlyingChickenSpawnerScript : MonoBehaviour
     {
         GameManagerScript.GameStateChanged -= GameManagerScript_GameStateChanged;
         ObjectPoolScript.onPoolFull -= ObjectPoolScript_onPoolFull;
+        // Deactivating the object stops its coroutines, so the next Playing starts the loop anew.
+        spawnCoroutine = null;
     }
 
     private void GameManagerScript_GameStateChanged(MoorhuhnCore.GameLibrary.GameState newState)
@@ -194,7 +196,8 @@ public class FlyingChickenSpawnerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Pool-full pauses the loop for this prefab type only; the not-full signal resumes it.
+    /// Pool-full pauses the loop for this prefab type only; the not-full signal resumes it while
+    /// spawning may run.
     /// </summary>
     private void ObjectPoolScript_onPoolFull(ObjectPoolScript.PrefabType prefabType, bool IsFull)
     {
@@ -212,7 +215,7 @@ public class FlyingChickenSpawnerScript : MonoBehaviour
         }
         else
         {
-            if (spawnCoroutine == null && gameObject.activeInHierarchy) {
+            if (spawnCoroutine == null && gameObject.activeInHierarchy && (spawnInAnyState || GameManagerScript.Instance.GetCurrentState() == MoorhuhnCore.GameLibrary.GameState.Playing)) {
                 spawnCoroutine = StartCoroutine(SpawnChickens());
             }
 

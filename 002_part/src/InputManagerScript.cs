@@ -404,7 +404,7 @@ public class InputManagerScript : MonoBehaviour
     }
 
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
     }

@@ -49,6 +49,13 @@ public class ObjectEnablerScript : MonoBehaviour
         yield return new WaitForSeconds(TimeBeforeEnable);
 
         ShouldEnable = true;
+
+        // A renderer that already left the view sent its only invisibility call too early.
+        Renderer objectRenderer = GetComponent<Renderer>();
+        if (objectRenderer != null && !objectRenderer.isVisible)
+        {
+            OnBecameInvisible();
+        }
     }
 
     /// <summary>

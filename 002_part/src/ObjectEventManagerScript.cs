@@ -17,6 +17,8 @@ public class ObjectEventManagerScript : MonoBehaviour
     {
         //Timer because sometimes when the list activates, the childs randomly become inactive
         await Awaitable.NextFrameAsync();
+        // Switched off again before this frame came: its disable event has run and no enable follows.
+        if (!isActiveAndEnabled) return;
 
          OnEnableEvent?.Invoke();
 

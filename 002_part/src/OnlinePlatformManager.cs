@@ -262,6 +262,8 @@ public class OnlinePlatformManager : ScriptableObject {
     private async Task RetryFailedScoreUpload() {
         
         if (SaveDataManager.GetObscuredBool("ScoreNotUploaded", false)) {
+            // Cleared for this pass; every retry that fails sets it again through SaveFailedScore.
+            SaveDataManager.DeleteSave("ScoreNotUploaded");
             for (int i = 0; i < leaderboardsData.Count; i++) {
 
                 string leaderboardDataJSON = SaveDataManager.GetObscuredString(leaderboardsData[i].LeaderboardName, "");
@@ -275,10 +277,6 @@ public class OnlinePlatformManager : ScriptableObject {
                     if (await UploadScoreAsync(leaderboardsData[i].ScoreToUpload, leaderboardsData[i].LeaderboardName)) {
 
                         Debug.Log("Retrying to upload saved score to Leaderboard: " + leaderboardsData[i].LeaderboardName);
-                        // The shared flag is deleted after the first success, so other
-                        // leaderboards still pending are only retried after another failure sets
-                        // it again.
-                        SaveDataManager.DeleteSave("ScoreNotUploaded");
                         SaveDataManager.DeleteSave(leaderboardsData[i].LeaderboardName);
                         SaveDataManager.SaveAllData();
                         Debug.Log("Saved score uploaded successfully.");

@@ -69,6 +69,8 @@ public class PlaneSpawnerScript : MonoBehaviour
     {
         GameManagerScript.GameStateChanged -= GameManagerScript_GameStateChanged;
         ObjectPoolScript.onPoolFull -= ObjectPoolScript_onPoolFull;
+        // Deactivating the object stops its coroutines, so the next Playing starts the loop anew.
+        spawnCoroutine = null;
     }
 
     private void GameManagerScript_GameStateChanged(GameState newState)
@@ -110,7 +112,7 @@ public class PlaneSpawnerScript : MonoBehaviour
         }
         else
         {
-            if (spawnCoroutine == null && gameObject.activeInHierarchy)
+            if (spawnCoroutine == null && gameObject.activeInHierarchy && (spawnInAnyState || GameManagerScript.Instance.GetCurrentState() == GameState.Playing))
             {
                 spawnCoroutine = StartCoroutine(SpawnPlanes());
             }

@@ -119,6 +119,11 @@ public class ScrollRectMoveWithAxisScript : MonoBehaviour
                     StopScrolling();
                 }
             }
+            // A list that jumps here, as on enable, may have left the other end's button hidden.
+            if (ScrollDownButton != null)
+            {
+                ScrollDownButton.SetActive(true);
+            }
         }
         else if (scrollRect.normalizedPosition.y < 0.005f)
         {
@@ -131,6 +136,10 @@ public class ScrollRectMoveWithAxisScript : MonoBehaviour
                     ScrollDownButton.SetActive(false);
                     StopScrolling();
                 }
+            }
+            if (ScrollUpButton != null)
+            {
+                ScrollUpButton.SetActive(true);
             }
         }
         else

@@ -77,6 +77,8 @@ public class StandingChickenSpawnerScript : MonoBehaviour
     {
         GameManagerScript.GameStateChanged -= GameManagerScript_GameStateChanged;
         ObjectPoolScript.onPoolFull -= ObjectPoolScript_onPoolFull;
+        // Deactivating the object stops its coroutines, so the next Playing starts the loop anew.
+        spawnCoroutine = null;
     }
 
     private void GameManagerScript_GameStateChanged(GameState newState)
@@ -124,7 +126,7 @@ public class StandingChickenSpawnerScript : MonoBehaviour
 		}
 		else
 		{
-            if(spawnCoroutine == null && gameObject.activeInHierarchy)
+            if(spawnCoroutine == null && gameObject.activeInHierarchy && (spawnInAnyState || GameManagerScript.Instance.GetCurrentState() == GameState.Playing))
 			{
                 spawnCoroutine = StartCoroutine(SpawnChickens());
             }

@@ -28,13 +28,13 @@ public class TrainingArea1Manager : MonoBehaviour
     {
         HitsCount++;
         // With no AudioSource assigned the count still updates, just silently.
-        audioSource?.PlayOneShot(hitSound);
+        if (audioSource != null) audioSource.PlayOneShot(hitSound);
         HitsText.text = HitsCount.ToString();
     }
     public void AddMiss()
     {
         MissCount++;
-        audioSource?.PlayOneShot(missSound);
+        if (audioSource != null) audioSource.PlayOneShot(missSound);
         MissText.text = MissCount.ToString();
     }
 }

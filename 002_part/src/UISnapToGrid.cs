@@ -12,6 +12,7 @@ public class UISnapToGrid : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
     private RectTransform parentRect;
     private GridLayoutGroup grid;
     private Vector2 dragStartPosition;
+    private Vector2 pointerStartPosition;
     private bool isDragging;
     private float totalGridWidth;
     private float cellWidthWithSpacing;
@@ -37,16 +38,18 @@ public class UISnapToGrid : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
     public void OnBeginDrag(PointerEventData eventData)
     {
         dragStartPosition = rectTransform.anchoredPosition;
+        pointerStartPosition = eventData.position;
         isDragging = true;
     }
 
     public void OnDrag(PointerEventData eventData)
     {
         // Convert the drag delta into the parent's local space
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, eventData.position, eventData.pressEventCamera, out Vector2 localPointerPosition))
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, eventData.position, eventData.pressEventCamera, out Vector2 localPointerPosition)
+            && RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, pointerStartPosition, eventData.pressEventCamera, out Vector2 localStartPosition))
         {
             // Calculate the new position relative to the drag start
-            float newPositionX = dragStartPosition.x + localPointerPosition.x;
+            float newPositionX = dragStartPosition.x + localPointerPosition.x - localStartPosition.x;
 
             // Y is held at the drag-start value, so the element only moves horizontally.
             rectTransform.anchoredPosition = new Vector2(newPositionX, dragStartPosition.y);

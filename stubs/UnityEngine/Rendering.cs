@@ -146,6 +146,9 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingLayerID;
         public int sortingOrder;
+
+        /// <summary>Whether the main camera saw it at the last visibility pass.</summary>
+        public bool isVisible { get { return this is SpriteRenderer sr && UnityStandIn.visibility.TryGetValue(sr, out bool seen) && seen; } }
     }
 
     public sealed class SpriteRenderer : Renderer
