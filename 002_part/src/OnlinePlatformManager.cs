@@ -272,8 +272,8 @@ public class OnlinePlatformManager : ScriptableObject {
                     // Replaces the configured entry with the saved copy, so its platform IDs come
                     // from what was serialized at save time.
                     leaderboardsData[i] = JsonUtility.FromJson<LeaderboardData>(leaderboardDataJSON);
-                    // A failed retry calls SaveFailedScore again through UploadScoreAsync, leaving
-                    // the flag and saved JSON in place for the next login.
+                    // A failed retry calls SaveFailedScore again through UploadScoreAsync, setting
+                    // the flag again and keeping the saved JSON for the next login.
                     if (await UploadScoreAsync(leaderboardsData[i].ScoreToUpload, leaderboardsData[i].LeaderboardName)) {
 
                         Debug.Log("Retrying to upload saved score to Leaderboard: " + leaderboardsData[i].LeaderboardName);
