@@ -6,10 +6,10 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6, 7, 10, 13 and 16: the round, aiming and shooting, the camera, audio, the remake.</summary>
-public class RoundJobTests
+/// <summary>The round, aiming and shooting, the camera, audio, the remake.</summary>
+public class RoundTests
 {
-    static void Fresh(string body, string dir = null) { global::Fresh.Run(typeof(RoundJobTests), body, dir); }
+    static void Fresh(string body, string dir = null) { global::Fresh.Run(typeof(RoundTests), body, dir); }
 
     static bool Playing(string clip)
     {
@@ -243,9 +243,9 @@ public class RoundJobTests
     }
 
     [Fact]
-    public void TheCameraScrollsAtTheEdgesStopsAtTheLevelsEndsShakesAndMovesTheParallaxLayers() { Fresh(nameof(CameraJob)); }
+    public void TheCameraScrollsAtTheEdgesStopsAtTheLevelsEndsShakesAndMovesTheParallaxLayers() { Fresh(nameof(Panning)); }
 
-    static IEnumerable<string> CameraJobSteps(Play g)
+    static IEnumerable<string> PanningSteps(Play g)
     {
         yield return "load GameplayScene";
         yield return "mouse 1910 540";
@@ -268,7 +268,7 @@ public class RoundJobTests
         Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.localPosition);
     }
 
-    static void CameraJob() { Play.Run(CameraJobSteps); }
+    static void Panning() { Play.Run(PanningSteps); }
 
     [Fact]
     public void EightHundredPointsUnlockTheRemakeWhichHasItsOwnBoardAndMusic()

@@ -8,10 +8,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11 and 12: leaderboards, stats and achievements on the Steam stand-in.</summary>
-public class OnlineJobTests
+/// <summary>Leaderboards, stats and achievements on the Steam stand-in.</summary>
+public class OnlineTests
 {
-    static void Fresh(string body, string dir = null) { global::Fresh.Run(typeof(OnlineJobTests), body, dir); }
+    static void Fresh(string body, string dir = null) { global::Fresh.Run(typeof(OnlineTests), body, dir); }
 
     static List<LeaderboardElementScript> Rows()
     {

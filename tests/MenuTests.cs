@@ -8,10 +8,10 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 5 and 14: the start, the menu, languages, navigation, settings, training.</summary>
-public class MenuJobTests
+/// <summary>The start, the menu, languages, navigation, settings, training.</summary>
+public class MenuTests
 {
-    static void Fresh(string body, string dir = null, string culture = "en-US") { global::Fresh.Run(typeof(MenuJobTests), body, dir, culture); }
+    static void Fresh(string body, string dir = null, string culture = "en-US") { global::Fresh.Run(typeof(MenuTests), body, dir, culture); }
 
     [Fact]
     public void WithoutSteamTheGameLogsTheFailedLoginAndQuits() { Fresh(nameof(NoSteam)); }

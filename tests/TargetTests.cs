@@ -3,10 +3,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8, 9 and 15: targets react, spawn and move; the touch UI and the helper components.</summary>
-public class TargetJobTests
+/// <summary>Targets react, spawn and move; the touch UI and the helper components.</summary>
+public class TargetTests
 {
-    static void Fresh(string body) { global::Fresh.Run(typeof(TargetJobTests), body); }
+    static void Fresh(string body) { global::Fresh.Run(typeof(TargetTests), body); }
 
     static int Active(string name)
     {
