@@ -261,7 +261,7 @@ public class RoundTests
         yield return "mouse 5 540";
         yield return "frames 1800";
         Assert.Equal(-(16 - 8.8889f), rig.position.x, 2);
-        LevelManagerScript.Instance.ShakeCamira(1);
+        LevelManagerScript.Instance.ShakeCamera(1);
         yield return "frames 1";
         Assert.NotEqual(Vector3.zero, Camera.main.transform.localPosition - new Vector3(0, 0, -10));
         yield return "frames 70";

@@ -285,10 +285,10 @@ public class AchievementManagerScript : ScriptableObject
             {
                 foreach (string Id in achievementID)
                 {
-                    int CurrentIncremenetAmount = 0;
-                    if (Steamworks.SteamUserStats.GetStat(Id, out CurrentIncremenetAmount))
+                    int CurrentIncrementAmount = 0;
+                    if (Steamworks.SteamUserStats.GetStat(Id, out CurrentIncrementAmount))
                     {
-                        if (Steamworks.SteamUserStats.SetStat(Id, value + CurrentIncremenetAmount))
+                        if (Steamworks.SteamUserStats.SetStat(Id, value + CurrentIncrementAmount))
                         {
                             UnlockSucceeded = true;
                             Steamworks.SteamUserStats.StoreStats();

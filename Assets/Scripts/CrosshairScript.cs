@@ -331,9 +331,9 @@ public class CrosshairScript : MonoBehaviour
         MoveToPosition(ShakePos);
     }
 
-    public void ToggleCanShoot(bool bol)
+    public void ToggleCanShoot(bool canShoot)
     {
-        CanShoot = bol;
+        CanShoot = canShoot;
     }
 
     private int GetSortingLayerOrder(int layerID)

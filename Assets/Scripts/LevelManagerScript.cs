@@ -271,7 +271,7 @@ public class LevelManagerScript : MonoBehaviour
         ShootedBalloons++;
     }
 
-    public void ShakeCamira(float shakeTime)
+    public void ShakeCamera(float shakeTime)
     {
         cameraManager.ShakeCamera(shakeTime, .1f);
     }

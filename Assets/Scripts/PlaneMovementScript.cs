@@ -153,7 +153,7 @@ public class PlaneMovementScript : MonoBehaviour
             if (transform.position.y <= groundYPosition)
             {
                 SoundManagerScript.Instance.PlaySFX(explodeSound);
-                LevelManagerScript.Instance?.ShakeCamira(1f);
+                LevelManagerScript.Instance?.ShakeCamera(1f);
                 
                 // Remove plane from screen
                 gameObject.SetActive(false);

@@ -10,14 +10,14 @@ public class TouchUIManagerScript : MonoBehaviour
     /// <summary>
     /// The flag is static, so one mode is shared by all instances.
     /// </summary>
-    static bool ISUsingTouch;
+    static bool isUsingTouch;
 
     Player player;
 
     private void Start()
     {
         player = ReInput.players.GetPlayer(0);
-        toggleTouch?.Invoke(ISUsingTouch);
+        toggleTouch?.Invoke(isUsingTouch);
     }
     void Update()
     {
@@ -25,21 +25,21 @@ public class TouchUIManagerScript : MonoBehaviour
         // frame, touch wins because it is checked last.
         if (player.GetAnyButtonDown()  || player.GetAnyNegativeButtonDown())
         {
-            if (ISUsingTouch)
+            if (isUsingTouch)
             {
-                ISUsingTouch = false;
-                toggleTouch?.Invoke(ISUsingTouch);
+                isUsingTouch = false;
+                toggleTouch?.Invoke(isUsingTouch);
 
             }
         }
-        if(Input.touchCount > 0 && !ISUsingTouch)
+        if(Input.touchCount > 0 && !isUsingTouch)
         {
-            ISUsingTouch = true;
-            toggleTouch?.Invoke(ISUsingTouch);
+            isUsingTouch = true;
+            toggleTouch?.Invoke(isUsingTouch);
         }
     }
     public static bool IsCurrentlyUsingTouch()
     {
-        return ISUsingTouch;
+        return isUsingTouch;
     }
 }
