@@ -85,8 +85,8 @@ public class MoorhuhnFlyingScript : MonoBehaviour
         }
         
         // Only Y is randomized; X is left where the spawner or pool placed the object.
-        float minH = Random.Range(minHeight, maxHeight);
-        transform.position = new Vector3(transform.position.x, minH, transform.position.z);
+        float height = Random.Range(minHeight, maxHeight);
+        transform.position = new Vector3(transform.position.x, height, transform.position.z);
         
         verticalSpeed = Random.Range(minVerticalSpeed, maxVerticalSpeed);
         verticalChangeDirectionSpeed = Random.Range(minVerticalChangeDirectionSpeed, maxVerticalChangeDirectionSpeed);

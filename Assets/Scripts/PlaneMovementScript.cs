@@ -73,8 +73,8 @@ public class PlaneMovementScript : MonoBehaviour
         
         // A fresh flag is spawned on every enable and attached as a child; earlier flags are not
         // removed here.
-        GameObject flagPrefab = Instantiate(flagPrefabs[UnityEngine.Random.Range(0, flagPrefabs.Length)], flagSpawnPos.position, Quaternion.identity);
-        flagPrefab.transform.SetParent(transform);
+        GameObject flag = Instantiate(flagPrefabs[UnityEngine.Random.Range(0, flagPrefabs.Length)], flagSpawnPos.position, Quaternion.identity);
+        flag.transform.SetParent(transform);
     }
 
     private void SetRandomMovementParameters()
@@ -270,7 +270,7 @@ public class PlaneMovementScript : MonoBehaviour
         {
             if (IsOutOfBounds())
             {
-                DeactivateChicken();
+                DeactivatePlane();
             }
             yield return new WaitForSeconds(checkInterval);
         }
@@ -297,7 +297,7 @@ public class PlaneMovementScript : MonoBehaviour
         return transform.position.y < -maxAndMinYBeforeDeavtivate || transform.position.y > maxAndMinYBeforeDeavtivate;
     }
 
-    private void DeactivateChicken()
+    private void DeactivatePlane()
     {
         gameObject.SetActive(false);
     }

@@ -51,11 +51,11 @@ public class PlaneSpawnerScript : MonoBehaviour
             poolScript = FindFirstObjectByType<ObjectPoolScript>();
         }
         
-        GameObject chicken = poolScript?.GetPooledObject(type);
+        GameObject plane = poolScript?.GetPooledObject(type);
 
-        if (chicken != null)
+        if (plane != null)
         {
-            chicken.SetActive(true);
+            plane.SetActive(true);
         }
     }
     

@@ -195,9 +195,9 @@ public class Localizer : MonoBehaviour
             // record 0.
             if (Languages.Count == 0)
             {
-                LanguageRecord last = new LanguageRecord();
-                StoreIntoLanguage(last, true, true, true, true);
-                Languages.Add(last);
+                LanguageRecord first = new LanguageRecord();
+                StoreIntoLanguage(first, true, true, true, true);
+                Languages.Add(first);
             }
             else
             {
