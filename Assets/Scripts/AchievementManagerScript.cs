@@ -314,7 +314,7 @@ public class AchievementManagerScript : ScriptableObject
         if (SteamManager.Initialized)
         {
             // Passing true resets achievements as well as stats. The result is not checked.
-            bool bSuccess = Steamworks.SteamUserStats.ResetAllStats(true);
+            Steamworks.SteamUserStats.ResetAllStats(true);
             Steamworks.SteamUserStats.StoreStats();
         }
     }

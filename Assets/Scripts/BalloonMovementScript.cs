@@ -28,12 +28,12 @@ public class BalloonMovementScript : MonoBehaviour
     private bool randomDirection = false; // Flag for random direction
 
     [SerializeField]
-    private UnityEngine.Vector3 moveDirection = UnityEngine.Vector3.right;
+    private Vector3 moveDirection = Vector3.right;
 
     [SerializeField]
     private AudioClip shootedSound;
 
-    private UnityEngine.Vector3 direction;
+    private Vector3 direction;
     private float fallSpeed;
     private bool isFalling = false;
     private AudioSource audioSource;
@@ -60,7 +60,7 @@ public class BalloonMovementScript : MonoBehaviour
         {
             // Integer Random.Range excludes its upper bound, so this is a 50/50 pick of left or
             // right.
-            direction = Random.Range(0, 2) == 0 ? UnityEngine.Vector3.left : UnityEngine.Vector3.right;
+            direction = Random.Range(0, 2) == 0 ? Vector3.left : Vector3.right;
         }
         else
         {
@@ -69,7 +69,7 @@ public class BalloonMovementScript : MonoBehaviour
 
         float height = Random.Range(minHeight, maxHeight);
         // Only height is randomised; x and z keep whatever the spawner set before enabling.
-        transform.position = new UnityEngine.Vector3(transform.position.x, height, transform.position.z);
+        transform.position = new Vector3(transform.position.x, height, transform.position.z);
     }
 
     private void Update()
@@ -88,7 +88,7 @@ public class BalloonMovementScript : MonoBehaviour
         else if (isFalling)
         {
             float yMovement = -1f * fallSpeed * Time.deltaTime;
-            transform.Translate(new UnityEngine.Vector3(0, yMovement, 0));
+            transform.Translate(new Vector3(0, yMovement, 0));
         }
     }
 
@@ -98,7 +98,7 @@ public class BalloonMovementScript : MonoBehaviour
         float xMovement = direction.x * speed * Time.deltaTime;
         float yMovement = 0f;
 
-        transform.Translate(new UnityEngine.Vector3(xMovement, yMovement, 0));
+        transform.Translate(new Vector3(xMovement, yMovement, 0));
     }
 
     /// <summary>

@@ -73,7 +73,7 @@ public class PlaneMovementScript : MonoBehaviour
         
         // A fresh flag is spawned on every enable and attached as a child; earlier flags are not
         // removed here.
-        GameObject flag = Instantiate(flagPrefabs[UnityEngine.Random.Range(0, flagPrefabs.Length)], flagSpawnPos.position, Quaternion.identity);
+        GameObject flag = Instantiate(flagPrefabs[Random.Range(0, flagPrefabs.Length)], flagSpawnPos.position, Quaternion.identity);
         flag.transform.SetParent(transform);
     }
 
