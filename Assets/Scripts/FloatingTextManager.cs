@@ -9,7 +9,7 @@ public class FloatingTextManager : MonoBehaviour
     public static  FloatingTextManager Instance;
     public FloatingTextScript FloatingTextPrefab;
     
-    private List<FloatingTextScript> FloatingTextBool = new List<FloatingTextScript>();
+    private List<FloatingTextScript> FloatingTextPool = new List<FloatingTextScript>();
     
     private void Start()
     {
@@ -19,21 +19,21 @@ public class FloatingTextManager : MonoBehaviour
         for (int i = 0; i < 20; i++)
         {
             // Fixed pool of 20; when all are showing, further texts are silently skipped.
-            FloatingTextBool.Add(Instantiate(FloatingTextPrefab,transform));
-            FloatingTextBool[i].gameObject.SetActive(false);
+            FloatingTextPool.Add(Instantiate(FloatingTextPrefab,transform));
+            FloatingTextPool[i].gameObject.SetActive(false);
         }
     }
     
     public void ShowFloatingText(Vector3 TextPos,string FloatingText, Transform parent = null, int DefaultSortingLayer = -1, int DefaultSortingOrder = -1)
     {
-        for (int i = 0; i < FloatingTextBool.Count; i++)
+        for (int i = 0; i < FloatingTextPool.Count; i++)
         {
-            if (!FloatingTextBool[i].gameObject.activeInHierarchy)
+            if (!FloatingTextPool[i].gameObject.activeInHierarchy)
             {
-                FloatingTextBool[i].ShowMessage(TextPos,FloatingText,DefaultSortingLayer,DefaultSortingOrder);
+                FloatingTextPool[i].ShowMessage(TextPos,FloatingText,DefaultSortingLayer,DefaultSortingOrder);
                 // Reparented after showing; a null parent moves it to the scene root and it stays
                 // there when reused.
-                FloatingTextBool[i].transform.SetParent(parent);
+                FloatingTextPool[i].transform.SetParent(parent);
                 break;
             }
         }
